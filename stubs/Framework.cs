@@ -138,12 +138,6 @@ namespace Autodesk.DataManagement.Client.Framework.Vault.Currency.Properties
 {
     public class PropertyDefinition
     {
-        public PropertyDefinition(string aSystemName)
-        {
-            SystemName = aSystemName;
-        }
-
-        public string SystemName { get; private set; }
     }
 
     public class EntityStatus
@@ -190,7 +184,7 @@ namespace Autodesk.DataManagement.Client.Framework.Vault.Services
         /// </summary>
         public PropertyDefinition GetPropertyDefinitionBySystemName(string aSystemName)
         {
-            return aSystemName == VaultStatus ? new PropertyDefinition(aSystemName) : null;
+            return aSystemName == VaultStatus ? new PropertyDefinition() : null;
         }
 
         /// <summary>
@@ -235,7 +229,7 @@ namespace Autodesk.DataManagement.Client.Framework.Vault.Services
         }
 
         /// <summary>
-        /// writes each file added for download to its path, overwriting as the settings say
+        /// writes each file added (all are downloads) to its path, overwriting as the settings say
         /// </summary>
         public AcquireFilesResults AcquireFiles(AcquireFilesSettings aSettings)
         {
@@ -243,8 +237,8 @@ namespace Autodesk.DataManagement.Client.Framework.Vault.Services
             foreach (AcquireFilesSettings.FileToAcquire lEntry in aSettings.Files)
             {
                 string lPath = lEntry.Path.FullPath;
-                bool lWrite = lEntry.Option == AcquireFilesSettings.AcquisitionOption.Download &&
-                    (!System.IO.File.Exists(lPath) || aSettings.OptionsResolution.OverwriteOption == AcquireFilesSettings.AcquireFileResolutionOptions.OverwriteOptions.ForceOverwriteAll);
+                bool lWrite = !System.IO.File.Exists(lPath) ||
+                    aSettings.OptionsResolution.OverwriteOption == AcquireFilesSettings.AcquireFileResolutionOptions.OverwriteOptions.ForceOverwriteAll;
                 if (lWrite)
                 {
                     System.IO.File.WriteAllBytes(lPath, mConnection.WebServiceManager.DocumentService.GetContent(lEntry.File.File.Id));
@@ -280,7 +274,6 @@ namespace Autodesk.DataManagement.Client.Framework.Vault.Settings
         internal class FileToAcquire
         {
             public FileIteration File;
-            public AcquisitionOption Option;
             public FilePathAbsolute Path;
         }
 
@@ -295,7 +288,7 @@ namespace Autodesk.DataManagement.Client.Framework.Vault.Settings
 
         public void AddFileToAcquire(FileIteration aFile, AcquisitionOption aOption, FilePathAbsolute aPath)
         {
-            Files.Add(new FileToAcquire { File = aFile, Option = aOption, Path = aPath });
+            Files.Add(new FileToAcquire { File = aFile, Path = aPath });
         }
     }
 }

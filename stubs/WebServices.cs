@@ -88,15 +88,12 @@ namespace Autodesk.Connectivity.WebServices
             return lFolder;
         }
 
+        /// <summary>
+        /// the folders directly below a folder; the library asks for no deeper ones
+        /// </summary>
         public Folder[] GetFoldersByParentId(long aParentId, bool aRecurse)
         {
-            List<Folder> lFolders = mFolders.Where(f => f.ParentId == aParentId).ToList();
-            if (aRecurse)
-            {
-                lFolders.AddRange(lFolders.ToArray().SelectMany(f => GetFoldersByParentId(f.Id, true)));
-            }
-
-            return lFolders.ToArray();
+            return mFolders.Where(f => f.ParentId == aParentId).ToArray();
         }
 
         /// <summary>
