@@ -22,7 +22,7 @@ namespace VaultProvider
       // Draw the banner background
       Brush backBrush = new LinearGradientBrush(this.ClientRectangle, Color.DarkBlue, Color.LightBlue, LinearGradientMode.Horizontal);
       e.Graphics.FillRectangle(backBrush, this.ClientRectangle);
-      backBrush = null;
+      backBrush.Dispose();
     }
     #endregion
   }

@@ -376,7 +376,9 @@ namespace VaultProvider
                 if (hBitmap != IntPtr.Zero)
                 {
                     //use this code sample to get a clone to the image otherwise we'll get a memory problem when deleting the object
-                    Bitmap lBitmap = new Bitmap(Image.FromHbitmap(hBitmap), Image.FromHbitmap(hBitmap).Width, Image.FromHbitmap(hBitmap).Height);
+                    Image lHbitmapImage = Image.FromHbitmap(hBitmap);
+                    Bitmap lBitmap = new Bitmap(lHbitmapImage, lHbitmapImage.Width, lHbitmapImage.Height);
+                    lHbitmapImage.Dispose();
                     if (lBitmap != null)
                     {
                         // The handle is released only when a bitmap was built from it; on the
@@ -711,8 +713,8 @@ namespace VaultProvider
                 {
                     // GetDirectoryName on a path ending in a backslash returns the path without
                     // it, e.g. "C:\Work\" becomes "C:\Work"; for a drive root such as "C:\" it
-                    // returns null.
-                    lPath = Path.GetDirectoryName(aPath);
+                    // returns null, so the backslash is cut off instead, giving "C:".
+                    lPath = Path.GetDirectoryName(aPath) ?? aPath.Substring(0, aPath.Length - 1);
                 }
 
                 return lPath;
