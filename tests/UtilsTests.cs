@@ -57,7 +57,7 @@ namespace VaultProvider.Tests
 
                 Assert.Equal(new[] { lSeparator + "a.txt", lSeparator + "new.txt" }, Utils.GetPathsAndFiles(lDesigns, lManifest));
                 Assert.Equal(new[] { lSeparator + "a.txt", lSeparator + "gone.txt", lSeparator + "new.txt" }, Utils.GetPathsAndFiles(lDesigns, lManifest, true));
-                Assert.Equal(new[] { lSeparator + "a.txt" }, Utils.GetExixtingPathsAndFiles(lDesigns, lManifest));
+                Assert.Equal(new[] { lSeparator + "a.txt" }, Utils.GetExistingPathsAndFiles(lDesigns, lManifest));
             }
         }
 

@@ -812,7 +812,7 @@ namespace VaultProvider
             return lPathList;
         }
 
-        internal static IList<string> GetExixtingPathsAndFiles(string aStartPath, IFileManifest aManifest, bool aIgnoreIds = true)
+        internal static IList<string> GetExistingPathsAndFiles(string aStartPath, IFileManifest aManifest, bool aIgnoreIds = true)
         {
             IList<string> lPathList = new List<string>();
             if (!string.IsNullOrEmpty(aStartPath))
@@ -842,7 +842,7 @@ namespace VaultProvider
                 }
                 catch (Exception ex)
                 {
-                    Debug.WriteLine("Utils.GetExixtingPathsAndFiles error:" + ex.Message);
+                    Debug.WriteLine("Utils.GetExistingPathsAndFiles error:" + ex.Message);
                 }
             }
 
