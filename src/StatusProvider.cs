@@ -119,15 +119,15 @@ internal sealed class StatusProvider
             // A fresh object per call means this lock never excludes another thread.
             lock (new object())
             {
-                bool result;
+                bool outOfDate;
                 EntityStatusImageInfo iconInfo = null;
-                if (GetFileStatus(aConnection, aFile, out result, ref iconInfo))
+                if (GetFileStatus(aConnection, aFile, out outOfDate, ref iconInfo))
                 {
                     if (iconInfo != null)
                     {
                         aMap.RevisionState = iconInfo.Status.RevisionState;
                         aMap.VersionState = iconInfo.Status.VersionState;
-                        aMap.IsOutOfDate = result;
+                        aMap.IsOutOfDate = outOfDate;
 
                         iconInfo = null;
                     }
@@ -244,9 +244,9 @@ internal sealed class StatusProvider
     /// </summary>
     internal static bool MatchesNoVaultVersion(Connection aConnection, File aFile)
     {
-        bool result;
+        bool outOfDate;
         EntityStatusImageInfo iconInfo = null;
-        GetFileStatus(aConnection, aFile, out result, ref iconInfo);
+        GetFileStatus(aConnection, aFile, out outOfDate, ref iconInfo);
 
         if (iconInfo == null)
         {
@@ -258,9 +258,9 @@ internal sealed class StatusProvider
 
     internal static bool MatchesOlderVaultVersion(Connection aConnection, File aFile)
     {
-        bool result;
+        bool outOfDate;
         EntityStatusImageInfo iconInfo = null;
-        GetFileStatus(aConnection, aFile, out result, ref iconInfo);
+        GetFileStatus(aConnection, aFile, out outOfDate, ref iconInfo);
 
         if (iconInfo == null)
         {

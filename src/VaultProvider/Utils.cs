@@ -87,16 +87,16 @@ namespace VaultProvider
                 aSmallImageList.Images.AddRange(new Image[] {aMergeImageList.Images[0], aMergeImageList.Images[1]});
             }
 
-            DirectoryInfo nDirInfo = new DirectoryInfo(aStartPath);
+            DirectoryInfo lDirInfo = new DirectoryInfo(aStartPath);
             
             Object thisLock = new Object();
             
             // AllDirectories walks the whole tree; an inaccessible subfolder throws out of the
             // method, since there is no catch here.
-            FileInfo[] nFilesList = nDirInfo.GetFiles(aExtension, SearchOption.AllDirectories);
-            if (nFilesList != null && nFilesList.Length > 0)
+            FileInfo[] lFilesList = lDirInfo.GetFiles(aExtension, SearchOption.AllDirectories);
+            if (lFilesList != null && lFilesList.Length > 0)
             {
-                foreach (var nFile in nFilesList)
+                foreach (var lFile in lFilesList)
                 {
                     // The lock object is local and the loop is sequential, so the lock serializes
                     // nothing across callers.
@@ -105,20 +105,20 @@ namespace VaultProvider
                         // Substring checks on the full path, so any path containing ".lck", ".lci"
                         // or ".mfl" anywhere, even in a folder name, is excluded, not just files
                         // with those extensions.
-                        if (!nFile.FullName.Contains(".lck") && !nFile.FullName.Contains(".lci")
-                                && !nFile.FullName.Contains(".mfl") && aManifest.ContainsAndExists(nFile.FullName))
+                        if (!lFile.FullName.Contains(".lck") && !lFile.FullName.Contains(".lci")
+                                && !lFile.FullName.Contains(".mfl") && aManifest.ContainsAndExists(lFile.FullName))
                         {
                             // Icons are keyed by extension, so one icon is fetched per extension
                             // no matter how many files share it; the two merge images added above
                             // have no key and never match.
-                            if (!aSmallImageList.Images.Keys.Contains(nFile.Extension))
+                            if (!aSmallImageList.Images.Keys.Contains(lFile.Extension))
                             {
                                 Icon lFileIcon = null;
-                                if (IconReader.GetFileIcon(nFile.FullName, IconReader.IconSize.Small, ref lFileIcon))
+                                if (IconReader.GetFileIcon(lFile.FullName, IconReader.IconSize.Small, ref lFileIcon))
                                 {
                                     if (lFileIcon != null)
                                     {
-                                        aSmallImageList.Images.Add(nFile.Extension, lFileIcon);
+                                        aSmallImageList.Images.Add(lFile.Extension, lFileIcon);
                                     }
                                     lFileIcon = null;
                                 }
@@ -126,11 +126,11 @@ namespace VaultProvider
 
                             // Sums bytes of matching files, e.g. files of 1,000 and 2,500 bytes
                             // give 3,500; the ulong keeps large trees from overflowing.
-                            lTotalFileSize += (ulong)nFile.Length;
+                            lTotalFileSize += (ulong)lFile.Length;
                         }
                     }
                 }
-                nFilesList = null;
+                lFilesList = null;
             }
             
             return lTotalFileSize;
@@ -159,44 +159,44 @@ namespace VaultProvider
                 aSmallImageList.Images.AddRange(new Image[] {aMergeImageList.Images[0], aMergeImageList.Images[1]});
             }
 
-            DirectoryInfo nDirInfo = new DirectoryInfo(aStartPath);
+            DirectoryInfo lDirInfo = new DirectoryInfo(aStartPath);
             
             Object thisLock = new Object();
 
-            FileInfo[] nFilesList = nDirInfo.GetFiles(aExtension, SearchOption.AllDirectories);
-            if (nFilesList != null && nFilesList.Length > 0)
+            FileInfo[] lFilesList = lDirInfo.GetFiles(aExtension, SearchOption.AllDirectories);
+            if (lFilesList != null && lFilesList.Length > 0)
             {
-                foreach (var nFile in nFilesList)
+                foreach (var lFile in lFilesList)
                 {
                     lock (thisLock)
                     {
-                        if (nFile != null)
+                        if (lFile != null)
                         {
                             // Same exclusion rules as GetExistingFileCountAndShellIcons except
                             // that a manifest entry counts even when it does not report the file
                             // as existing.
-                            if (!nFile.FullName.Contains(".lck") && !nFile.FullName.Contains(".lci") 
-                                && !nFile.FullName.Contains(".mfl") && aManifest.Contains(nFile.FullName))
+                            if (!lFile.FullName.Contains(".lck") && !lFile.FullName.Contains(".lci") 
+                                && !lFile.FullName.Contains(".mfl") && aManifest.Contains(lFile.FullName))
                             {
-                                if (!aSmallImageList.Images.Keys.Contains(nFile.Extension))
+                                if (!aSmallImageList.Images.Keys.Contains(lFile.Extension))
                                 {
                                     Icon lFileIcon = null;
-                                    if (IconReader.GetFileIcon(nFile.FullName, IconReader.IconSize.Small, ref lFileIcon))
+                                    if (IconReader.GetFileIcon(lFile.FullName, IconReader.IconSize.Small, ref lFileIcon))
                                     {
                                         if (lFileIcon != null)
                                         {
-                                            aSmallImageList.Images.Add(nFile.Extension, lFileIcon);
+                                            aSmallImageList.Images.Add(lFile.Extension, lFileIcon);
                                         }
                                         lFileIcon = null;
                                     }
                                 }
 
-                                lTotalFileSize += (ulong)nFile.Length;
+                                lTotalFileSize += (ulong)lFile.Length;
                             }
                         }
                     }
                 }
-                nFilesList = null;
+                lFilesList = null;
             }
             
             return lTotalFileSize;
@@ -400,10 +400,10 @@ namespace VaultProvider
         /// Best-effort removal of the temp copies; a file that is locked or already gone is skipped
         /// and the rest are still processed.
         /// </summary>
-        private static void RemoveExtractedToTmp(string[] lTmpFiles)
+        private static void RemoveExtractedToTmp(string[] aTmpFiles)
         {
             string lFileName = String.Empty;
-            foreach (var lFile in lTmpFiles)
+            foreach (var lFile in aTmpFiles)
             {
                 lFileName = lFile;
                 if (System.IO.File.Exists(lFileName))
@@ -443,13 +443,13 @@ namespace VaultProvider
                     Folder[] lSubFolders = aServiceManager.DocumentService.GetFoldersByParentId(lFolderId, false);
                     if (lSubFolders != null)
                     {
-                        foreach (Folder lFolders in lSubFolders)
+                        foreach (Folder lSubFolder in lSubFolders)
                         {
                             // The match is culture-sensitive and case-sensitive, so a folder
                             // differing only in case is not found.
-                            if (string.Compare(lFolders.Name, aComparePath, StringComparison.CurrentCulture) == 0)
+                            if (string.Compare(lSubFolder.Name, aComparePath, StringComparison.CurrentCulture) == 0)
                             {
-                                lFoundId = lFolders.Id;
+                                lFoundId = lSubFolder.Id;
                                 break;
                             }
                         }
@@ -477,17 +477,17 @@ namespace VaultProvider
             {
                 try
                 {
-                    FileInfo aFileInfo = new FileInfo(aFilePath);
-                    if (aFileInfo.Exists)
+                    FileInfo lFileInfo = new FileInfo(aFilePath);
+                    if (lFileInfo.Exists)
                     {
-                        if (!aFileInfo.IsReadOnly)
+                        if (!lFileInfo.IsReadOnly)
                         {
                             // The creation time is set only when the file was writable; a file
                             // already read-only keeps its local timestamp.
-                            aFileInfo.CreationTime = aFile.CreateDate;
+                            lFileInfo.CreationTime = aFile.CreateDate;
                             // Adds the read-only bit while keeping every other attribute already
                             // set.
-                            aFileInfo.Attributes |= FileAttributes.ReadOnly;
+                            lFileInfo.Attributes |= FileAttributes.ReadOnly;
                         }
                     }
                 }
@@ -514,13 +514,13 @@ namespace VaultProvider
             {
                 try
                 {
-                    FileInfo aFileInfo = new FileInfo(aFilePath);
-                    if (aFileInfo.Exists)
+                    FileInfo lFileInfo = new FileInfo(aFilePath);
+                    if (lFileInfo.Exists)
                     {
-                        if (aFileInfo.IsReadOnly)
+                        if (lFileInfo.IsReadOnly)
                         {
                             // Only the read-only bit is cleared; other attributes are kept.
-                            aFileInfo.Attributes &= ~FileAttributes.ReadOnly;
+                            lFileInfo.Attributes &= ~FileAttributes.ReadOnly;
                         }
                     }
                 }
@@ -554,11 +554,11 @@ namespace VaultProvider
         /// </summary>
         internal static File GetRevision(WebServiceManager aServiceManager, long aId, string aRevision)
         {
-            File aProjectFile = null;
-            FileArray[] aMaster = aServiceManager.DocumentService.GetFilesByHistoryType(new long[] {aId}, FileHistoryTypeOptions.All);
-            if (aMaster != null)
+            File lProjectFile = null;
+            FileArray[] lMaster = aServiceManager.DocumentService.GetFilesByHistoryType(new long[] {aId}, FileHistoryTypeOptions.All);
+            if (lMaster != null)
             {
-                foreach (FileArray lMasterFileList in aMaster)
+                foreach (FileArray lMasterFileList in lMaster)
                 {
                     if (lMasterFileList.Files != null)
                     {
@@ -568,19 +568,19 @@ namespace VaultProvider
                             if (!lRevision.IsNullRevision && !string.IsNullOrEmpty(lRevision.RevisionLabel) &&
                                 lRevision.RevisionLabel.Equals(aRevision))
                             {
-                                aProjectFile = lFile;
+                                lProjectFile = lFile;
                                 break;
                             }
                         }
                     }
                     // The inner break only leaves the file loop; this stops the outer loop too.
-                    if (aProjectFile != null) //exit the loop as well
+                    if (lProjectFile != null) //exit the loop as well
                         break;
                 }
             }
-            aMaster = null;
+            lMaster = null;
 
-            return aProjectFile;
+            return lProjectFile;
         }
 
         /// <summary>
@@ -593,11 +593,11 @@ namespace VaultProvider
             IDictionary<String, String> lRevList = new Dictionary<string, string>();
             try
             {
-                FileArray[] aMaster = aServiceManager.DocumentService.GetFilesByHistoryType(new long[] { aId },
+                FileArray[] lMaster = aServiceManager.DocumentService.GetFilesByHistoryType(new long[] { aId },
                                                                                             FileHistoryTypeOptions.All);
-                if (aMaster != null)
+                if (lMaster != null)
                 {
-                    foreach (FileArray lMasterFileList in aMaster)
+                    foreach (FileArray lMasterFileList in lMaster)
                     {
                         if (lMasterFileList.Files != null)
                         {
@@ -614,7 +614,7 @@ namespace VaultProvider
                         }
                     }
                 }
-                aMaster = null;
+                lMaster = null;
             }
             catch (Exception ex)
             {
@@ -633,10 +633,10 @@ namespace VaultProvider
             string lRevisionLabel = string.Empty;
             try
             {
-                File[] lFile = aServiceManager.DocumentService.GetLatestFilesByMasterIds(new long[] { aMasterId });
-                foreach(File lFileInfo in lFile)
+                File[] lFiles = aServiceManager.DocumentService.GetLatestFilesByMasterIds(new long[] { aMasterId });
+                foreach(File lFile in lFiles)
                 {
-                    FileRevisionInfo lRevision = new FileRevisionInfo(lFileInfo);
+                    FileRevisionInfo lRevision = new FileRevisionInfo(lFile);
                     if (!lRevision.IsNullRevision && !string.IsNullOrEmpty(lRevision.RevisionLabel))
                     {
                         lRevisionLabel = lRevision.RevisionLabel;
@@ -662,12 +662,12 @@ namespace VaultProvider
             {
                 try
                 {
-                    File[] lFile = aServiceManager.DocumentService.GetLatestFilesByMasterIds(new long[] {aMasterId});
-                    foreach (File lFileInfo in lFile)
+                    File[] lFiles = aServiceManager.DocumentService.GetLatestFilesByMasterIds(new long[] {aMasterId});
+                    foreach (File lFile in lFiles)
                     {
-                        if (lFileInfo != null && lFileInfo.Id > 0)
+                        if (lFile != null && lFile.Id > 0)
                         {
-                            FileLifecycleInfo info = new FileLifecycleInfo(lFileInfo);
+                            FileLifecycleInfo info = new FileLifecycleInfo(lFile);
                             if (!String.IsNullOrEmpty(info.StateName))
                             {
                                 lStateInfo = info.StateName;
