@@ -353,8 +353,7 @@ namespace VaultProvider
             {
                 foreach (FileAcquisitionResult lResult in lResults.FileResults)
                 {
-                    FileAcquisitionResult.AcquisitionStatus lStatus = lResult.Status;
-                    Debug.WriteLine(lStatus.ToString());
+                    Debug.WriteLine(lResult.Status.ToString());
                 }
             }
             lAcquireSettings = null;
@@ -402,10 +401,8 @@ namespace VaultProvider
         /// </summary>
         private static void RemoveExtractedToTmp(string[] aTmpFiles)
         {
-            string lFileName = String.Empty;
-            foreach (var lFile in aTmpFiles)
+            foreach (var lFileName in aTmpFiles)
             {
-                lFileName = lFile;
                 if (System.IO.File.Exists(lFileName))
                 {
                     try
@@ -438,9 +435,7 @@ namespace VaultProvider
                 Folder lFolder = aServiceManager.DocumentService.GetFolderByPath(aSelectedPath);
                 if (lFolder != null && lFolder.Id > 0)
                 {
-                    long lFolderId = lFolder.Id;
-
-                    Folder[] lSubFolders = aServiceManager.DocumentService.GetFoldersByParentId(lFolderId, false);
+                    Folder[] lSubFolders = aServiceManager.DocumentService.GetFoldersByParentId(lFolder.Id, false);
                     if (lSubFolders != null)
                     {
                         foreach (Folder lSubFolder in lSubFolders)
