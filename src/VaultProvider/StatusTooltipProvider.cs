@@ -23,8 +23,8 @@ namespace VaultProvider
             return string.Empty;
         }
 
-        // Define all text corresponding to different EConnectionStatus enumerations.
-        // if new status is defined in EConnectionStatus then corresponding text should be added here
+        // Define all text corresponding to different StatusProvider.ViewIcons enumerations.
+        // if new status is defined in StatusProvider.ViewIcons then corresponding text should be added here
         private static string[] StatusTooltips = new string[]
         {
             Properties.Resources.IdAvailable_LocalIsLatest,
